@@ -119,7 +119,7 @@ namespace ColorfulGlowStick
             // Registered as a Harmony prefix, so UpdateProperties runs before
             // GlowstickInstance.Setup on each instance and its values are in place when Setup
             // runs.
-            harmony.Patch(original, new HarmonyMethod(mth), null, null, null, null);
+            harmony.Patch(original, new HarmonyMethod(mth), null, null, null);
             harmony.PatchAll();
         }
     }
