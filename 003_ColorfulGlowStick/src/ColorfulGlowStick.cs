@@ -96,14 +96,14 @@ namespace ColorfulGlowStick
                     random_range = 0;
                     for (int i = 0 ; i <= 2 ; i++)
                     {
-                        // Each channel is 1..99; the loop repeats until the sum is at least 120,
+                        // Each channel is 1..99; the loop repeats until the sum is above 120,
                         // which keeps colors from being too dark. Example: 50,40,30 sums to 120
-                        // and passes.
+                        // and is drawn again.
                         RGB[i] = EntryPoint.shinestick_random.Next(1,100);
                         random_range = random_range + (int)RGB[i];
                     }
                     if(!EntryPoint.CGSforceLight) break; // Break the loop if low brightness of color allowed.
-                } while (random_range < 120);
+                } while (random_range <= 120);
                 // Divides by 10, so channels run 0.1..9.9 before scaling; 50 with brightness 0.3
                 // gives 1.5.
                 for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]/ 10f);}
