@@ -107,6 +107,7 @@ namespace ColorfulGlowStick
                 // Divides by 10, so channels run 0.1..9.9 before scaling; 50 with brightness 0.3
                 // gives 1.5.
                 for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]/ 10f);}
+                if(EntryPoint.CGSlogColor) Logout.Log(RGB, color_alpha); // Logged before brightness scales it.
                 for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]* color_alpha);}
             }
             else
@@ -135,6 +136,7 @@ namespace ColorfulGlowStick
                     else if(RGB[i] < 0.0f) RGB[i] = 0.0f;
                     else RGB[i] = (float)(RGB[i]/ 25.5f);
                 }
+                if(EntryPoint.CGSlogColor) Logout.Log(RGB, color_alpha); // Logged before brightness scales it.
                 for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]* color_alpha);}
             }
             return RGB;
@@ -168,8 +170,7 @@ namespace ColorfulGlowStick
         public static ManualLogSource LogInstance;
         public static void Log(float[] rgb,float alpha)
         {
-            // Multiplies by 25.5 to turn the pool-mode scale back to 0..255; random-mode values
-            // over 10 print above 255.
+            // Multiplies by 25.5 to turn the 0..10 scale of both color modes back to 0..255.
             string Madecolor = "Made color( " + ((int)(rgb[0] * 25.5f)).ToString() + "/255 , " + ((int)(rgb[1] * 25.5f)).ToString() + "/255 , " + ((int)(rgb[2] * 25.5f)).ToString() + "/255 , " + alpha.ToString() + "/1.0 ).";
             LogInstance.Log(LogLevel.Message,Madecolor);
         }
