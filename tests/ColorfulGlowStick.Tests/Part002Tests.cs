@@ -1,0 +1,54 @@
+using Xunit;
+using static ColorfulGlowStick.Tests.StandInGame;
+
+namespace ColorfulGlowStick.Tests;
+
+public class Part002Tests
+{
+    private const string Fixed = "[GlowStick Properties Setting]\nBrightness = 0.5\n[Light Colorful Setting]\nLogColorValue = true\n"
+        + "[Light Color Fixed Setting]\nEnableFixedColor = true\nRed = 300\nGreen = -5\nBlue = 51\n";
+
+    [Fact]
+    public void FirstStartWritesAllSettingsAndEditedOnesTakeEffectOnTheNextStart()
+    {
+        GameRun first = Run("002", null, "GlowStick");
+        foreach (string setting in new[] { "LightRange = 4", "Brightness = 0.3", "ForceBright = True", "LogColorValue = False",
+            "EnableFixedColor = False", "Red = 255", "Green = 255", "Blue = 255" })
+        {
+            Assert.Contains(setting, first.Cfg);
+        }
+        Assert.Equal(4f, first.Sticks.Single().Range);
+
+        GameRun next = Run("002", first.Cfg.Replace("LightRange = 4", "LightRange = 7.5"), "GlowStick");
+        Assert.Equal(7.5f, next.Sticks.Single().Range);
+    }
+
+    [Fact]
+    public void RandomColourGivesEachStickRangeAndABrightColourScaledByClampedBrightness()
+    {
+        GameRun run = Run("002", "[GlowStick Properties Setting]\nBrightness = 5\n", Throws(2000));
+        Assert.Equal(2000, run.Sticks.Count);
+        Assert.All(run.Sticks, stick =>
+        {
+            Assert.Equal(4f, stick.Range);
+            AssertBrightRolls(stick);
+        });
+    }
+
+    [Fact]
+    public void FixedColourClampsEachChannelScalesItByBrightnessAndLeavesTheGamesRange()
+    {
+        GameRun run = Run("002", Fixed, Throws(3));
+        Assert.All(run.Sticks, stick => Assert.Equal((5f, 0f, 1f, 1f, 0f), (stick.R, stick.G, stick.B, stick.A, stick.Range)));
+    }
+
+    [Theory]
+    [InlineData("true", 1, "Glow sticks using fixed light color ( 300/255 , -5/255 , 51/255 , 0.5/1.0 ).")]
+    [InlineData("false", 3, "A new glow stick has been throughed with color")]
+    public void LogColorValueLogsEachRandomStickButTheFixedColourOncePerRun(string enableFixedColor, int lines, string line)
+    {
+        GameRun run = Run("002", Fixed.Replace("EnableFixedColor = true", "EnableFixedColor = " + enableFixedColor), Throws(3));
+        Assert.Equal(lines, run.Output.Split('\n').Count(l => l.StartsWith("[Message:ColorfulGlowStick] ")));
+        Assert.Contains(line, run.Output);
+    }
+}
