@@ -10,16 +10,9 @@ public class Part001Tests
     [Fact]
     public void FirstStartWritesAllSettingsAndAnEditedOneTakesEffectOnTheNextStart()
     {
-        GameRun first = Run("001", null, "GlowStick");
-        foreach (string setting in new[] { "LightRange = 5", "Brightness = 0.3", "LightTime = 60", "UseColorGenerator = True", "LogColorValue = False",
-            "ForceBright = True", "ColorPool = 255,63,0 0,255,63 63,0,255", "RandomPickColor = True", "# The light range of glowsticks.( Meters )" })
-        {
-            Assert.Contains(setting, first.Cfg);
-        }
-        Assert.Equal(5f, first.Sticks.Single().Range);
-
-        GameRun next = Run("001", first.Cfg.Replace("LightRange = 5", "LightRange = 7.5"), "GlowStick");
-        Assert.Equal(7.5f, next.Sticks.Single().Range);
+        AssertFirstStartWritesSettingsAndReadsAnEdit("001", "5", "LightRange = 5", "Brightness = 0.3", "LightTime = 60", "UseColorGenerator = True",
+            "LogColorValue = False", "ForceBright = True", "ColorPool = 255,63,0 0,255,63 63,0,255", "RandomPickColor = True",
+            "# The light range of glowsticks.( Meters )");
     }
 
     [Fact]

@@ -9,18 +9,10 @@ public class Part002Tests
         + "[Light Color Fixed Setting]\nEnableFixedColor = true\nRed = 300\nGreen = -5\nBlue = 51\n";
 
     [Fact]
-    public void FirstStartWritesAllSettingsAndEditedOnesTakeEffectOnTheNextStart()
+    public void FirstStartWritesAllSettingsAndAnEditedOneTakesEffectOnTheNextStart()
     {
-        GameRun first = Run("002", null, "GlowStick");
-        foreach (string setting in new[] { "LightRange = 4", "Brightness = 0.3", "ForceBright = True", "LogColorValue = False",
-            "EnableFixedColor = False", "Red = 255", "Green = 255", "Blue = 255" })
-        {
-            Assert.Contains(setting, first.Cfg);
-        }
-        Assert.Equal(4f, first.Sticks.Single().Range);
-
-        GameRun next = Run("002", first.Cfg.Replace("LightRange = 4", "LightRange = 7.5"), "GlowStick");
-        Assert.Equal(7.5f, next.Sticks.Single().Range);
+        AssertFirstStartWritesSettingsAndReadsAnEdit("002", "4", "LightRange = 4", "Brightness = 0.3", "ForceBright = True", "LogColorValue = False",
+            "EnableFixedColor = False", "Red = 255", "Green = 255", "Blue = 255");
     }
 
     [Fact]

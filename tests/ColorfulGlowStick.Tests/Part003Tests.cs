@@ -11,16 +11,10 @@ public class Part003Tests
     [Fact]
     public void FirstStartWritesAllSettingsLogsLoadFinishedAndAnEditedOneTakesEffectOnTheNextStart()
     {
-        GameRun first = Run("003", null, "GlowStick");
-        foreach (string setting in new[] { "LightRange = 5", "Brightness = 0.3", "LightTime = 60", "UseColorGenerator = True", "LogColorValue = False",
-            "ForceBright = True", "ColorPool = 255,63,0 0,255,63 63,0,255", "RandomPickColor = True", "EnableSync = False" })
-        {
-            Assert.Contains(setting, first.Cfg);
-        }
+        GameRun first = AssertFirstStartWritesSettingsAndReadsAnEdit("003", "5", "LightRange = 5", "Brightness = 0.3", "LightTime = 60",
+            "UseColorGenerator = True", "LogColorValue = False", "ForceBright = True", "ColorPool = 255,63,0 0,255,63 63,0,255",
+            "RandomPickColor = True", "EnableSync = False");
         Assert.Contains("[Message:ColorfulGlowStick] Load Finished.", first.Output);
-
-        GameRun next = Run("003", first.Cfg.Replace("LightRange = 5", "LightRange = 7.5"), "GlowStick");
-        Assert.Equal(7.5f, next.Sticks.Single().Range);
     }
 
     [Fact]

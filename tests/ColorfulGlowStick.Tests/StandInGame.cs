@@ -45,6 +45,20 @@ public static class StandInGame
         return new GameRun(output, sticks, File.ReadAllText(cfgPath));
     }
 
+    /// <summary>
+    /// The first start writes each setting with its default; LightRange edited in that file takes
+    /// effect on the next start.
+    /// </summary>
+    public static GameRun AssertFirstStartWritesSettingsAndReadsAnEdit(string part, string lightRange, params string[] settings)
+    {
+        GameRun first = Run(part, null, "GlowStick");
+        Assert.All(settings, setting => Assert.Contains(setting, first.Cfg));
+        Assert.Equal(float.Parse(lightRange, CultureInfo.InvariantCulture), first.Sticks.Single().Range);
+        GameRun next = Run(part, first.Cfg.Replace("LightRange = " + lightRange, "LightRange = 7.5"), "GlowStick");
+        Assert.Equal(7.5f, next.Sticks.Single().Range);
+        return first;
+    }
+
     public static string[] Throws(int glowSticks) => Enumerable.Repeat("GlowStick", glowSticks).ToArray();
 
     /// <summary>
