@@ -22,7 +22,7 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public enum DependencyFlags { HardDependency = 1 }
+        public enum DependencyFlags { HardDependency }
         public BepInDependency(string DependencyGUID, DependencyFlags Flags)
         {
         }
