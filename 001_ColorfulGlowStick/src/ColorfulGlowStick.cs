@@ -146,7 +146,8 @@ namespace ColorfulGlowStick
                 alpha = 0.0f;
             }
 
-            if (EntryPoint.CGSfixedColor)
+            // A blank ColorPool has no colours to pick, so the generator makes one instead.
+            if (EntryPoint.CGSfixedColor || string.IsNullOrWhiteSpace(EntryPoint.CGSprefid_origin))
             {
                 float R = 0;
                 float G = 0;
@@ -224,9 +225,10 @@ namespace ColorfulGlowStick
                     }
                 }
 
-                float R = (float)Convert.ToDouble(color_value[0]);
-                float G = (float)Convert.ToDouble(color_value[1]);
-                float B = (float)Convert.ToDouble(color_value[2]);
+                // A missing or non-numeric value counts as 0.
+                float R = double.TryParse(color_value[0], out double red) ? (float)red : 0;
+                float G = color_value.Length > 1 && double.TryParse(color_value[1], out double green) ? (float)green : 0;
+                float B = color_value.Length > 2 && double.TryParse(color_value[2], out double blue) ? (float)blue : 0;
 
                 // Puts pool values on the same 0..10 scale as the generator: 255 / 25.5 = 10, and
                 // 128 becomes about 5.02. Anything over 255 is pinned to 10 and anything negative

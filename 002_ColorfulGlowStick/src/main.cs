@@ -87,6 +87,7 @@ namespace ColorfulGlowStick
             {
                 color_alpha = 0.00f;
             }
+            __instance.s_lightRange = EntryPoint.CGSlightRange;
             if (EntryPoint.CGSfixedColor == false)
             {
                 if (EntryPoint.CGSforceLight == true)
@@ -113,9 +114,6 @@ namespace ColorfulGlowStick
                 color_x = color_x / 10;
                 color_y = color_y / 10;
                 color_z = color_z / 10;
-                // The light range is only applied in random mode; the fixed colour branch leaves
-                // s_lightRange untouched.
-                __instance.s_lightRange = EntryPoint.CGSlightRange;
                 if (EntryPoint.CGSlogColor == true)
                 {
                     // Multiplying by 25.5 maps the 0..10 scale back to 0..255 for the log, so 5.1

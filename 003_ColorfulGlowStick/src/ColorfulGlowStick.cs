@@ -88,7 +88,8 @@ namespace ColorfulGlowStick
             if(color_alpha > 1.0f) {color_alpha = 1.0f;}
             else if(color_alpha < 0.0f) {color_alpha = 0.0f;}
             float[] RGB = new float[3];
-            if(EntryPoint.CGSfixedColor)
+            // A blank ColorPool has no colors to pick, so the generator makes one instead.
+            if(EntryPoint.CGSfixedColor || string.IsNullOrWhiteSpace(EntryPoint.CGSprefid_origin))
             {
                 int random_range = 0;
                 do
@@ -116,8 +117,6 @@ namespace ColorfulGlowStick
                 string[] __splitB = new string[3];
                 if(EntryPoint.CGSprefid_rolling)
                 {
-                    // Throws on an empty pool, because Next(0) returns 0 and index 0 does not
-                    // exist.
                     __splitB = __split[EntryPoint.shinestick_random.Next(__split.Length)].Split(',',System.StringSplitOptions.None);
                 }
                 else
@@ -127,7 +126,8 @@ namespace ColorfulGlowStick
                     if(EntryPoint.CGSprefidRoller >= __split.Length) EntryPoint.CGSprefidRoller = 0;
                 }
                 
-                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)Convert.ToDouble(__splitB[i]);}
+                // A missing or non-numeric value counts as 0.
+                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = i < __splitB.Length && double.TryParse(__splitB[i], out double value) ? (float)value : 0f;}
                 for (int i = 0 ; i <= 2 ; i++) 
                 {
                     // Values over 255 become 10, the same as 255/25.5; example: 128 becomes about

@@ -78,8 +78,7 @@ namespace ColorfulGlowStick
             _logcolor = configFile.Bind(
                 "A: GlowStick Properties Setting",
                 "LogColorValue",false,"Use for debug. Out print the color value of the glow stick to log when throwing a new glowstick.");
-            // Each entry needs at least three comma-separated numbers; fewer makes MakeColor fail
-            // when it reads the third value.
+            // Each entry takes three comma-separated numbers; MakeColor counts a missing one as 0.
             _prefid_origin = configFile.Bind(
                 "C: Prefined Color Mode",
                 "ColorPool","255,63,0 0,255,63 63,0,255","All possible colors the glowsticks can use. Each color use three 0-255 RGB value, and separate other color with space.");

@@ -28,11 +28,14 @@ public class Part001Tests
     }
 
     [Fact]
-    public void ColourPoolPicksAtRandomClampsChannelsAndIgnoresExtraSpaces()
+    public void ColourPoolPicksAtRandomClampsChannelsIgnoresExtraSpacesAndWhenBlankTheGeneratorColours()
     {
         GameRun run = Run("001", Pool + "ColorPool = 300,-5,51    0,255,0\n", Throws(40));
         var colours = run.Sticks.Select(s => (s.R, s.G, s.B)).ToHashSet();
         Assert.Equal(new HashSet<(float, float, float)> { (10f, 0f, 2f), (0f, 10f, 0f) }, colours);
+        GameRun blank = Run("001", Pool + "ColorPool = \n", Throws(2));
+        Assert.Equal(2, blank.Sticks.Count);
+        Assert.All(blank.Sticks, AssertBrightRolls);
     }
 
     [Fact]

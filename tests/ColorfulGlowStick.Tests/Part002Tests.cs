@@ -28,10 +28,10 @@ public class Part002Tests
     }
 
     [Fact]
-    public void FixedColourClampsEachChannelScalesItByBrightnessAndLeavesTheGamesRange()
+    public void FixedColourClampsEachChannelScalesItByBrightnessAndTakesTheLightRange()
     {
         GameRun run = Run("002", Fixed, Throws(3));
-        Assert.All(run.Sticks, stick => Assert.Equal((5f, 0f, 1f, 1f, 0f), (stick.R, stick.G, stick.B, stick.A, stick.Range)));
+        Assert.All(run.Sticks, stick => Assert.Equal((5f, 0f, 1f, 1f, 4f), (stick.R, stick.G, stick.B, stick.A, stick.Range)));
     }
 
     [Theory]

@@ -31,11 +31,14 @@ public class Part003Tests
     }
 
     [Fact]
-    public void LocalColourPoolInOrderClampsAndIsNotAdvancedByLaterFrames()
+    public void LocalColourPoolInOrderClampsIsNotAdvancedByLaterFramesAndWhenBlankTheGeneratorColours()
     {
         GameRun run = Run("003", PoolInOrder, "GlowStick", "GlowStick", "GlowStick", "GlowStick");
         Assert.Equal(new[] { (10f, 0f, 2f), (0f, 10f, 0f), (0f, 0f, 10f), (10f, 0f, 2f) }, run.Sticks.Select(s => (s.R, s.G, s.B)));
         Assert.All(run.Sticks, stick => Assert.Equal((7.5f, 30f, 1.1f), (stick.Range, stick.Lifetime, stick.A)));
+        GameRun blank = Run("003", PoolInOrder.Replace("300,-5,51 0,255,0 0,0,255", " "), Throws(2));
+        Assert.Equal(2, blank.Sticks.Count);
+        Assert.All(blank.Sticks, AssertBrightRolls);
     }
 
     [Fact]
