@@ -56,11 +56,11 @@ namespace ColorfulGlowStick
                 return _logcolor.Value;
             }
         }
-        public static bool CGSfixedColor
+        public static bool CGSuseColorGenerator
         {
             get
             {
-                return _fixedcolor.Value;
+                return _usecolorgenerator.Value;
             }
         }
         public static string CGSprefid_origin
@@ -89,7 +89,7 @@ namespace ColorfulGlowStick
         private static ConfigEntry<bool> _forcelight;
         private static ConfigEntry<float> _coloralpha;
         private static ConfigEntry<bool> _logcolor;
-        private static ConfigEntry<bool> _fixedcolor;
+        private static ConfigEntry<bool> _usecolorgenerator;
         private static ConfigEntry<string> _prefid_origin;
         private static ConfigEntry<float> _lighttime;
         private static ConfigEntry<bool> _prefid_rolling;
@@ -108,7 +108,7 @@ namespace ColorfulGlowStick
             _lightrange = configFile.Bind<float>("A: GlowStick Properties Setting", "LightRange", 5.0f, "The light range of glowsticks.( Meters )");
             _coloralpha = configFile.Bind<float>("A: GlowStick Properties Setting", "Brightness", 0.3f, "The brightness of glowsticks.( Min 0.0 - Max 1.0 )");
             _lighttime = configFile.Bind<float>("A: GlowStick Properties Setting", "LightTime", 60.0f, "The brightest duration of glowsticks.( Seconds )");
-            _fixedcolor = configFile.Bind<bool>("A: GlowStick Properties Setting", "UseColorGenerator", true, "Use the [Color Generator Mode], generate a completely random color everytime.(Else use [Prefined Color Mode])");
+            _usecolorgenerator = configFile.Bind<bool>("A: GlowStick Properties Setting", "UseColorGenerator", true, "Use the [Color Generator Mode], generate a completely random color everytime.(Else use [Prefined Color Mode])");
             _forcelight = configFile.Bind<bool>("B: Color Generator Mode", "ForceBright", true, "Allow glow sticks appear dark color when this option disable.");
             _logcolor = configFile.Bind<bool>("A: GlowStick Properties Setting", "LogColorValue", false, "Use for debug. Out print the color value of the glow stick to log when throwing a new glowstick.");
             _prefid_origin = configFile.Bind<string>("C: Prefined Color Mode", "ColorPool", "255,63,0 0,255,63 63,0,255", "All possible colors the glowsticks can use. Each color use three 0-255 RGB value, and separate other color with space.");
@@ -147,7 +147,7 @@ namespace ColorfulGlowStick
             }
 
             // A blank ColorPool has no colours to pick, so the generator makes one instead.
-            if (EntryPoint.CGSfixedColor || string.IsNullOrWhiteSpace(EntryPoint.CGSprefid_origin))
+            if (EntryPoint.CGSuseColorGenerator || string.IsNullOrWhiteSpace(EntryPoint.CGSprefid_origin))
             {
                 float R = 0;
                 float G = 0;

@@ -89,7 +89,7 @@ namespace ColorfulGlowStick
             else if(color_alpha < 0.0f) {color_alpha = 0.0f;}
             float[] RGB = new float[3];
             // A blank ColorPool has no colors to pick, so the generator makes one instead.
-            if(EntryPoint.CGSfixedColor || string.IsNullOrWhiteSpace(EntryPoint.CGSprefid_origin))
+            if(EntryPoint.CGSuseColorGenerator || string.IsNullOrWhiteSpace(EntryPoint.CGSprefid_origin))
             {
                 int random_range = 0;
                 do

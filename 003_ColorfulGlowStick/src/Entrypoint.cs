@@ -35,8 +35,8 @@ namespace ColorfulGlowStick
         public static float CGScolorAlpha => _coloralpha.Value;
         private static ConfigEntry<bool> _logcolor;
         public static bool CGSlogColor => _logcolor.Value;
-        private static ConfigEntry<bool> _fixedcolor;
-        public static bool CGSfixedColor => _fixedcolor.Value;
+        private static ConfigEntry<bool> _usecolorgenerator;
+        public static bool CGSuseColorGenerator => _usecolorgenerator.Value;
         private static ConfigEntry<string> _prefid_origin;
         public static string CGSprefid_origin => _prefid_origin.Value;
         private static ConfigEntry<float> _lighttime;
@@ -67,9 +67,7 @@ namespace ColorfulGlowStick
             _lighttime = configFile.Bind(
                 "A: GlowStick Properties Setting",
                 "LightTime",60f,"The brightest duration of glowsticks.( Seconds )");
-            // Despite the field name, true means fully random colors and false means the
-            // predefined pool.
-            _fixedcolor = configFile.Bind(
+            _usecolorgenerator = configFile.Bind(
                 "A: GlowStick Properties Setting",
                 "UseColorGenerator",true,"Use the [Color Generator Mode], generate a completely random color everytime.(Else use [Prefined Color Mode])");
             _forcelight = configFile.Bind(
