@@ -36,13 +36,12 @@ namespace ColorfulGlowStick
                 Logout.LogInstance.Log(LogLevel.Message,"Update.local");
                 __instance.m_progression = 0f; // 重置
                 __instance.m_state = eFadeState.Increase; // 光照
-                Color _color = new Color();
                 __instance.s_lightRange = EntryPoint.CGSlightRange;
                 __instance.s_lightLifeTime = EntryPoint.CGSlightTime;
-                float[] RGB = new float[3]; RGB = MakeColor();
+                float[] RGB = MakeColor();
                 // Alpha 1.1 marks this stick as handled so the check at the top returns early next
                 // frame.
-                _color = new Color(RGB[0],RGB[1],RGB[2],1.1f);
+                Color _color = new Color(RGB[0],RGB[1],RGB[2],1.1f);
                 __instance.m_LightColorTarget = _color;
                 // The seasonal static colors are overwritten too, so whichever variant the game
                 // picks shows the same color.
@@ -59,10 +58,9 @@ namespace ColorfulGlowStick
                 Logout.LogInstance.Log(LogLevel.Message,"Update.network");
                 __instance.m_progression = 0f; // 重置
                 __instance.m_state = eFadeState.Increase; // 光照
-                Color _color = new Color();
                 __instance.s_lightRange = InNetworkStorage.range;
                 __instance.s_lightLifeTime = InNetworkStorage.time;
-                _color = new Color(InNetworkStorage.red,InNetworkStorage.green,InNetworkStorage.blue,1.1f);
+                Color _color = new Color(InNetworkStorage.red,InNetworkStorage.green,InNetworkStorage.blue,1.1f);
                 __instance.m_LightColorTarget = _color;
                 GlowstickInstance.s_lightColorYellow = _color;
                 GlowstickInstance.s_lightColorChristmas = _color;
@@ -107,14 +105,14 @@ namespace ColorfulGlowStick
                 } while (random_range <= 120);
                 // Divides by 10, so channels run 0.1..9.9 before scaling; 50 with brightness 0.3
                 // gives 1.5.
-                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]/ 10f);}
+                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = RGB[i]/ 10f;}
                 if(EntryPoint.CGSlogColor) Logout.Log(RGB, color_alpha); // Logged before brightness scales it.
-                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]* color_alpha);}
+                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = RGB[i]* color_alpha;}
             }
             else
             {
                 string[] __split  = EntryPoint.CGSprefid_origin.Split(' ',System.StringSplitOptions.RemoveEmptyEntries);
-                string[] __splitB = new string[3];
+                string[] __splitB;
                 if(EntryPoint.CGSprefid_rolling)
                 {
                     __splitB = __split[EntryPoint.shinestick_random.Next(__split.Length)].Split(',',System.StringSplitOptions.None);
@@ -134,10 +132,10 @@ namespace ColorfulGlowStick
                     // 5.02 before brightness scaling.
                     if(RGB[i] > 255.0f) RGB[i] = 10.0f;
                     else if(RGB[i] < 0.0f) RGB[i] = 0.0f;
-                    else RGB[i] = (float)(RGB[i]/ 25.5f);
+                    else RGB[i] = RGB[i]/ 25.5f;
                 }
                 if(EntryPoint.CGSlogColor) Logout.Log(RGB, color_alpha); // Logged before brightness scales it.
-                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = (float)(RGB[i]* color_alpha);}
+                for (int i = 0 ; i <= 2 ; i++) {RGB[i] = RGB[i]* color_alpha;}
             }
             return RGB;
         }
@@ -150,7 +148,7 @@ namespace ColorfulGlowStick
             if(__instance.LeftHandGripAnim == "GlowStick")
             {
                 GlowStickMessage Package = new GlowStickMessage();
-                float[] RGB = new float[3]; RGB = MakeColor();
+                float[] RGB = MakeColor();
                 Package.range = EntryPoint.CGSlightRange;
                 Package.time = EntryPoint.CGSlightTime;
                 Package.red = RGB[0];
