@@ -127,9 +127,9 @@ namespace ColorfulGlowStick
                 }
                 // Brightness multiplies each channel, so with the default 0.3 a channel of 9.9
                 // becomes 2.97. Channels can end above 1.0 when brightness is high.
-                color_x = (float)(color_x * color_alpha);
-                color_y = (float)(color_y * color_alpha);
-                color_z = (float)(color_z * color_alpha);
+                color_x = color_x * color_alpha;
+                color_y = color_y * color_alpha;
+                color_z = color_z * color_alpha;
                 // The static colour fields are overwritten too, so the seasonal colour variants
                 // all take the same new colour. This prefix runs before Setup, so Setup sees these
                 // values.
@@ -153,7 +153,7 @@ namespace ColorfulGlowStick
                 }
                 else
                 {
-                    color_x = ((float)EntryPoint.CGSfixedRed) / 25.5f;
+                    color_x = EntryPoint.CGSfixedRed / 25.5f;
                 }
                 if (EntryPoint.CGSfixedGreen > 255)
                 {
@@ -165,7 +165,7 @@ namespace ColorfulGlowStick
                 }
                 else
                 {
-                    color_y = ((float)EntryPoint.CGSfixedGreen) / 25.5f;
+                    color_y = EntryPoint.CGSfixedGreen / 25.5f;
                 }
                 if (EntryPoint.CGSfixedBlue > 255)
                 {
@@ -177,7 +177,7 @@ namespace ColorfulGlowStick
                 }
                 else
                 {
-                    color_z = ((float)EntryPoint.CGSfixedBlue) / 25.5f;
+                    color_z = EntryPoint.CGSfixedBlue / 25.5f;
                 }
                 if (EntryPoint.CGSlogColor == true)
                 {
@@ -185,17 +185,17 @@ namespace ColorfulGlowStick
                     // between sticks. The unclamped config values are what get printed.
                     if (!_fixedColorLogged)
                     {
-                        string color_x_printlog = ((int)EntryPoint.CGSfixedRed).ToString();
-                        string color_y_printlog = ((int)EntryPoint.CGSfixedGreen).ToString();
-                        string color_z_printlog = ((int)EntryPoint.CGSfixedBlue).ToString();
+                        string color_x_printlog = EntryPoint.CGSfixedRed.ToString();
+                        string color_y_printlog = EntryPoint.CGSfixedGreen.ToString();
+                        string color_z_printlog = EntryPoint.CGSfixedBlue.ToString();
                         string IUnderstandLoveAoiYuki = color_alpha.ToString();
                         Logout.Log("Glow sticks using fixed light color ( " + color_x_printlog + "/255 , " + color_y_printlog + "/255 , " + color_z_printlog + "/255 , " + IUnderstandLoveAoiYuki + "/1.0 ).");
                         _fixedColorLogged = true;
                     }
                 }
-                color_x = (float)(color_x * color_alpha);
-                color_y = (float)(color_y * color_alpha);
-                color_z = (float)(color_z * color_alpha);
+                color_x = color_x * color_alpha;
+                color_y = color_y * color_alpha;
+                color_z = color_z * color_alpha;
                 __instance.m_LightColorTarget = new Color(color_x, color_y, color_z, 1.00f);
                 GlowstickInstance.s_lightColor = new Color(color_x, color_y, color_z, 1.00f);
                 GlowstickInstance.s_lightColorYellow = new Color(color_x, color_y, color_z, 1.00f);
