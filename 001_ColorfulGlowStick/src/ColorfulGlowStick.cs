@@ -206,7 +206,7 @@ namespace ColorfulGlowStick
                 // RemoveEmptyEntries lets several spaces sit between colours without producing
                 // blank entries.
                 string[] Color_origin = EntryPoint.CGSprefid_origin.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                string[] color_value = new string[3];
+                string[] color_value;
 
                 if (EntryPoint.CGSprefid_rolling)
                 {
